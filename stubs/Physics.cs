@@ -20,6 +20,20 @@ namespace UnityEngine
         /// </summary>
         internal abstract Vector3 Core(Vector3 point);
         internal virtual float Radius => 0f;
+        /// <summary>
+        /// How far the shape reaches from its transform's position, at most.
+        /// </summary>
+        internal abstract float Reach { get; }
+
+        /// <summary>
+        /// A length on the object, in world units: its largest scale, up through its parents.
+        /// </summary>
+        internal float Scaled(float length)
+        {
+            for (var t = transform; t != null; t = t.parent)
+                length *= Mathf.Max(Mathf.Abs(t.localScale.x), Mathf.Max(Mathf.Abs(t.localScale.y), Mathf.Abs(t.localScale.z)));
+            return length;
+        }
 
         internal bool Live => enabled && !destroyed && gameObject.InScene && gameObject.activeInHierarchy;
 
@@ -39,6 +53,8 @@ namespace UnityEngine
         /// </summary>
         internal bool Touches(Collider other)
         {
+            float bound = Reach + other.Reach;
+            if ((transform.position - other.transform.position).sqrMagnitude > bound * bound) return false;
             Vector3 q = other.Core(transform.position);
             Vector3 p = Core(q);
             for (int i = 0; i < 16; i++)
@@ -58,12 +74,15 @@ namespace UnityEngine
 
         internal override Vector3 Core(Vector3 point) => transform.TransformPoint(center);
         internal override float Radius => radius;
+        internal override float Reach => Scaled(center.magnitude + radius);
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center;
         public Vector3 size = Vector3.one;
+
+        internal override float Reach => Scaled(center.magnitude + size.magnitude * 0.5f);
 
         internal override Vector3 Core(Vector3 point)
         {
@@ -84,6 +103,7 @@ namespace UnityEngine
         public float height = 2f;
 
         internal override float Radius => radius;
+        internal override float Reach => Scaled(center.magnitude + Mathf.Max(height * 0.5f, radius));
 
         internal override Vector3 Core(Vector3 point)
         {
