@@ -81,6 +81,8 @@ public static class Program
 
         var arrow = GameObject.Find("ArrowPivot");
         Console.WriteLine(arrow ? $"  arrow: at {arrow.transform.position} pointing {arrow.transform.forward}" : "  arrow: hidden");
+        var rings = UnityEngine.Object.FindObjectsOfType<ClueRing>().Select(r => r.transform.position.ToString());
+        Console.WriteLine("  clue rings: " + (rings.Any() ? string.Join(", ", rings) : "none"));
         var director = UnityEngine.Object.FindObjectOfType<ShadowDirector>();
         Console.WriteLine(scene.Shadow ? $"  shadow: at {scene.Shadow.transform.position}, {director.Mode}, showing {Sprite(scene.Shadow)}" : "  shadow: gone");
 

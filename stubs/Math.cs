@@ -11,8 +11,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0f, 0f);
-
-        public override string ToString() => $"({x:0.00}, {y:0.00})";
     }
 
     public struct Vector3
