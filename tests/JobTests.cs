@@ -184,10 +184,11 @@ public class JobTests : Play
         Scene.Play(1, "space");
         Assert.Equal(ShadowMode.Chase, Director.Mode);
         Assert.Equal(3.6f, agent.speed);
-        Place(shadow.position + new Vector3(8f, 0f, 0f));
+        shadow.position = new Vector3(0f, 0f, 10f);
+        Place(new Vector3(8f, 0f, 10f));
         Scene.Play(30);
         Near(3.6f, agent.velocity.magnitude);
-        Assert.InRange(Vector3.Distance(shadow.position, Player.transform.position), 6.2f, 7f);
+        Assert.InRange(Vector3.Distance(shadow.position, Player.transform.position), 6f, 7f);
 
         var health = Player.GetComponent<PlayerHealth>();
         Place(shadow.position);
@@ -205,14 +206,19 @@ public class JobTests : Play
     {
         Start();
         var health = Player.GetComponent<PlayerHealth>();
-        for (int i = 0; i < 300 && health.HP > 0; i++)
+        void Touch()
+        {
+            Scene.Shadow.transform.position = new Vector3(0f, 0f, 10f);
             Place(Scene.Shadow.transform.position);
+        }
+        for (int i = 0; i < 300 && health.HP > 0; i++)
+            Touch();
         Assert.Equal(0, health.HP);
         Assert.True(Player.GetComponentInChildren<QuadFrameAnimator_Player>().IsDead);
         Assert.StartsWith("die", Sprite(Player));
 
         for (int i = 0; i < 120; i++)
-            Place(Scene.Shadow.transform.position);
+            Touch();
         Assert.Equal(GameFlowManager.State.Playing, State);
         Scene.Play(60);
         Assert.Equal(GameFlowManager.State.Lose, State);

@@ -32,14 +32,16 @@ public abstract class Play
     }
 
     /// <summary>
-    /// Lifts the mask and plays through the reveal and the cooldown after it.
+    /// Lifts the mask and plays through the reveal and the cooldown after it, the player standing
+    /// out of the wandering shadow's reach.
     /// </summary>
     protected void Reveal(int times = 1)
     {
+        Player.transform.position = new Vector3(0f, 50f, 0f);
         for (int i = 0; i < times; i++)
         {
             Scene.Play(1, "space");
-            Scene.Play(480);
+            Scene.Play(485);
         }
     }
 
