@@ -58,7 +58,7 @@ public class RuleTests : Play
     }
 
     [Fact]
-    public void Mask_RevealThenCooldown_FrozenOutsidePlaying()
+    public void Mask_IgnoredInTheMenu_ThenRevealAndCooldown()
     {
         Scene.Play(1, "space");
         Assert.False(Mask.IsRealityVisible);
