@@ -63,19 +63,9 @@ public static class Program
         return true;
     }
 
-    /// <summary>
-    /// The frame that the object's quad shows.
-    /// </summary>
-    static string Sprite(GameObject owner)
-    {
-        var block = new MaterialPropertyBlock();
-        owner.GetComponentInChildren<Renderer>().GetPropertyBlock(block);
-        return block.GetTexture("_BaseMap")?.name;
-    }
-
     static void Show(GameScene scene)
     {
-        Console.WriteLine($"frame {Time.frameCount} | {GameFlowManager.Instance.CurrentState} | player at {scene.Player.transform.position}, showing {Sprite(scene.Player)}");
+        Console.WriteLine($"frame {Time.frameCount} | {GameFlowManager.Instance.CurrentState} | player at {scene.Player.transform.position}, showing {GameScene.Sprite(scene.Player)}");
         foreach (var text in UnityEngine.Object.FindObjectsOfType<TMP_Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text)))
             Console.WriteLine($"  {text.name}: {text.text.Replace("\n\n", " / ").Replace("\n", " / ")}");
 
@@ -84,7 +74,7 @@ public static class Program
         var rings = UnityEngine.Object.FindObjectsOfType<ClueRing>().Select(r => r.transform.position.ToString());
         Console.WriteLine("  clue rings: " + (rings.Any() ? string.Join(", ", rings) : "none"));
         var director = UnityEngine.Object.FindObjectOfType<ShadowDirector>();
-        Console.WriteLine(scene.Shadow ? $"  shadow: at {scene.Shadow.transform.position}, {director.Mode}, showing {Sprite(scene.Shadow)}" : "  shadow: gone");
+        Console.WriteLine(scene.Shadow ? $"  shadow: at {scene.Shadow.transform.position}, {director.Mode}, showing {GameScene.Sprite(scene.Shadow)}" : "  shadow: gone");
 
         var music = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.loop && s.isPlaying).Select(s => $"{s.clip.name} {s.volume:0.00}");
         Console.WriteLine("  music: " + (music.Any() ? string.Join(", ", music) : "none"));

@@ -58,15 +58,7 @@ public abstract class Play
     protected static Image Img(string name) =>
         Object.FindObjectsOfType<Canvas>().SelectMany(c => c.GetComponentsInChildren<Image>(true)).First(i => i.name == name);
 
-    /// <summary>
-    /// The name of the frame that the object's quad shows.
-    /// </summary>
-    protected static string Sprite(GameObject owner)
-    {
-        var block = new MaterialPropertyBlock();
-        owner.GetComponentInChildren<Renderer>().GetPropertyBlock(block);
-        return block.GetTexture("_BaseMap").name;
-    }
+    protected static string Sprite(GameObject owner) => GameScene.Sprite(owner);
 
     /// <summary>
     /// Collects clues from the rings standing, one a frame, under the mask.
