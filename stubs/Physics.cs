@@ -140,7 +140,7 @@ namespace UnityEngine
             OverlapSphere(position, radius, layerMask, queryTriggerInteraction).Length > 0;
 
         static Collider[] LiveColliders() =>
-            Engine.SceneObjects(false).SelectMany(go => go.components).OfType<Collider>().Where(c => c.Live).ToArray();
+            Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray();
 
         /// <summary>
         /// Sends OnTriggerEnter when a pair with a trigger starts touching, OnTriggerStay every frame
