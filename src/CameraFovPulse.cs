@@ -56,7 +56,7 @@ public class CameraFovPulse : MonoBehaviour
     /// </summary>
     System.Collections.IEnumerator PulseRoutine(float strengthMul = 1f)
     {
-        float fovIn = Mathf.Lerp(normalFov, pulseFov, strengthMul);
+        float fovIn = Mathf.LerpUnclamped(normalFov, pulseFov, strengthMul);
         float t = 0f;
         // Each phase starts from the current FOV, so a pulse that cuts off another does not snap.
         float start = cam.fieldOfView;

@@ -21,9 +21,13 @@ public class JobTests : Play
         Assert.Equal(1f, Time.timeScale);
         Assert.Contains("uiStartClick", Heard());
         Assert.True(Img("StartFlash").color.a > 0.5f);
-        Assert.True(Camera.main.fieldOfView < 59f);
-
-        Scene.Play(60);
+        float lowest = Camera.main.fieldOfView;
+        for (int i = 0; i < 60; i++)
+        {
+            Scene.Play(1);
+            lowest = Mathf.Min(lowest, Camera.main.fieldOfView);
+        }
+        Assert.True(lowest < 51f);
         Assert.Equal("maskBGM", Music());
         Assert.Equal(0f, Img("StartFlash").color.a);
         Assert.Equal(60f, Camera.main.fieldOfView);
