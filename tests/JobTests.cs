@@ -259,7 +259,7 @@ public class JobTests : Play
         Place(Vector3.zero);
         CollectClues(3);
         Assert.Equal("Clue: 4/4", Text("ClueProgressText"));
-        Assert.StartsWith("Clue 4/4: ", Object.FindObjectsOfType<TMPro.TMP_Text>().Last(t => t.name == "ClueText").text);
+        Assert.StartsWith("Clue 4/4: ", Text("ClueText"));
         Assert.True(Img("WhiteFlash").color.a > 0.5f);
         Scene.Play(200);
         Assert.Null(GameObject.Find("ClueText"));
@@ -302,14 +302,13 @@ public class JobTests : Play
     public void Job12_HudRageBar()
     {
         Start();
-        string[] fills = { "RageFill_0", "RageFill_20", "RageFill_50", "RageFill_80" };
-        Assert.Equal(new[] { true, false, false, false }, fills.Select(f => Img(f).gameObject.activeSelf));
+        Assert.Equal(new[] { true, false, false, false }, RageFillsShown());
         Assert.Equal(new[] { 40f, 100f, 160f }, new[] { "Tick20", "Tick50", "Tick80" }.Select(t => Img(t).rectTransform.anchoredPosition.x));
 
         Reveal(1);
         Scene.Play(1, "space");
         Scene.Play(4);
-        Assert.Equal(new[] { false, true, false, false }, fills.Select(f => Img(f).gameObject.activeSelf));
+        Assert.Equal(new[] { false, true, false, false }, RageFillsShown());
         Assert.True(Img("RageFill_20").rectTransform.localScale.x > 1f);
         Near(0.2f, Img("RageFill_20").fillAmount);
         Scene.Play(20);
@@ -318,7 +317,7 @@ public class JobTests : Play
         Place(GameObject.Find("Hypno").transform.position);
         Scene.Play(1, "q");
         Scene.Play(1);
-        Assert.Equal(new[] { true, false, false, false }, fills.Select(f => Img(f).gameObject.activeSelf));
+        Assert.Equal(new[] { true, false, false, false }, RageFillsShown());
         Assert.Equal("Rage: 0  Mode: Wander", Text("RageText"));
     }
 

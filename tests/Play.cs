@@ -54,7 +54,14 @@ public abstract class Play
         Scene.Play(1);
     }
 
-    protected static string Text(string name) => GameObject.Find(name)?.GetComponent<TMP_Text>().text;
+    /// <summary>
+    /// The text of the newest shown object of that name, or null.
+    /// </summary>
+    protected static string Text(string name) => Object.FindObjectsOfType<TMP_Text>().LastOrDefault(t => t.name == name)?.text;
+
+    protected static readonly string[] RageFills = { "RageFill_0", "RageFill_20", "RageFill_50", "RageFill_80" };
+
+    protected static bool[] RageFillsShown() => RageFills.Select(f => Img(f).gameObject.activeSelf).ToArray();
     protected static Image Img(string name) =>
         Object.FindObjectsOfType<Canvas>().SelectMany(c => c.GetComponentsInChildren<Image>(true)).First(i => i.name == name);
 

@@ -98,7 +98,7 @@ public class RuleTests : Play
         Assert.Equal(4, clues.CurrentStep);
 
         CollectClues(1);
-        Assert.Equal("Clue (4/4). Get Free", Object.FindObjectsOfType<TMPro.TMP_Text>().Last(t => t.name == "ClueText").text);
+        Assert.Equal("Clue (4/4). Get Free", Text("ClueText"));
     }
 
     [Fact]
@@ -124,14 +124,13 @@ public class RuleTests : Play
     public void Hud_StageSwitchesAtEachThreshold_AndBerserkPulses()
     {
         Start();
-        string[] fills = { "RageFill_0", "RageFill_20", "RageFill_50", "RageFill_80" };
         int[] stageAt = { 19, 20, 49, 50, 79, 80 };
         int[] expected = { 0, 1, 1, 2, 2, 3 };
         for (int i = 0; i < stageAt.Length; i++)
         {
             Director.AddRage(stageAt[i] - Director.Rage);
             Scene.Play(1);
-            Assert.Equal(fills.Select((f, s) => s == expected[i]), fills.Select(f => Img(f).gameObject.activeSelf));
+            Assert.Equal(RageFills.Select((f, s) => s == expected[i]), RageFillsShown());
         }
         var alphas = Enumerable.Range(0, 8).Select(_ => { Scene.Play(1); return Img("RageFill_80").color.a; }).ToArray();
         Assert.True(alphas.Min() < 0.9f && alphas.All(a => a >= 0.55f));
