@@ -119,10 +119,14 @@ public class ExitPointerUI : MonoBehaviour
             showTimer -= Time.deltaTime;
             if (showTimer <= 0f)
             {
+                unlocked = false;
                 SetVisible(false);
                 return;
             }
         }
+
+        // Shows the arrow again when the game returns to Playing after hiding it.
+        SetVisible(unlocked);
 
         ExitManager em = ExitManager.Instance;
         if (em == null) return;
