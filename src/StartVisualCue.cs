@@ -27,6 +27,8 @@ public class StartVisualCue : MonoBehaviour
         {
             // Subscribed in Start rather than Awake so the manager's Instance has been set by its
             // own Awake.
+            // Removing first keeps one subscription when OnEnable already made it.
+            GameFlowManager.Instance.OnGameStart -= Play;
             GameFlowManager.Instance.OnGameStart += Play; // 监听
             Debug.Log("【2】事件订阅成功！(监听中...)");
         }
@@ -41,6 +43,15 @@ public class StartVisualCue : MonoBehaviour
     {
         if (GameFlowManager.Instance != null)
             GameFlowManager.Instance.OnGameStart -= Play;
+    }
+    private void OnEnable()
+    {
+        // Subscribes again after OnDisable removed it; the first time, Start does it.
+        if (GameFlowManager.Instance != null)
+        {
+            GameFlowManager.Instance.OnGameStart -= Play;
+            GameFlowManager.Instance.OnGameStart += Play;
+        }
     }
     private void OnDisable()
     {
