@@ -48,6 +48,8 @@ public class TutorialManager : MonoBehaviour
 
         zone.SetLocked(true);
         CurrentIndex++;
+        // Empty slots are skipped here as in Start, so the next real zone unlocks.
+        while (CurrentIndex < zones.Length && zones[CurrentIndex] == null) CurrentIndex++;
 
         // After the last zone, CurrentIndex equals zones.Length and IsActiveZone returns false for
         // every zone.
